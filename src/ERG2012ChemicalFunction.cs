@@ -47,13 +47,13 @@ namespace ERG2012
         private string GetPathToFiles()
         {
             // Get the install path of the class from the registry
-            string regPath = @"\CLSID\{B65CD295-7977-4D97-9D66-830FED922482}\InprocServer32";
+            string regPath = @"CLSID\{B65CD295-7977-4D97-9D66-830FED922482}\InprocServer32";
             // Reads the location of the COM server from its registration. A 64-bit registry view
             // may hold the key under Wow6432Node instead.
             RegistryKey gpFunctionExtensionRegKey = Registry.ClassesRoot.OpenSubKey(regPath);
             if (gpFunctionExtensionRegKey == null)
             {
-                gpFunctionExtensionRegKey = Registry.ClassesRoot.OpenSubKey(@"Wow6432Node" + regPath);
+                gpFunctionExtensionRegKey = Registry.ClassesRoot.OpenSubKey(@"Wow6432Node\" + regPath);
             }
 
             string codeBase = "";

@@ -56,13 +56,13 @@ namespace ERG2012
 		{
 			// The CLSID matches the class Guid attribute, so the path is found only after the
 			// assembly has been COM-registered.
-			string keyName = @"\CLSID\{44FEDEB0-1904-4DD7-989A-FB2FE02C9B78}\InprocServer32";
+			string keyName = @"CLSID\{44FEDEB0-1904-4DD7-989A-FB2FE02C9B78}\InprocServer32";
 			Microsoft.Win32.RegistryKey ergKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(keyName);
 
 			if (ergKey == null)
 			{
 				// 32 bit ArcMap
-				ergKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"Wow6432Node" + keyName);
+				ergKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"Wow6432Node\" + keyName);
 			}
 
 			string installPath = "";
