@@ -76,16 +76,9 @@ namespace ESRI.ArcGIS.DataSourcesFile
             fields.List.AddRange(fieldList);
         }
 
-        private GeometryDefClass GeometryDef
-        {
-            get
-            {
-                var shapeField = fields.List.FirstOrDefault(f => f.Type == esriFieldType.esriFieldTypeGeometry);
-                return shapeField == null ? null : shapeField.GeometryDef;
-            }
-        }
-
         internal int ShapeIndex { get { return fields.List.FindIndex(f => f.Type == esriFieldType.esriFieldTypeGeometry); } }
+
+        private GeometryDefClass GeometryDef { get { return fields.List[ShapeIndex].GeometryDef; } }
 
         internal ISpatialReference SpatialReference { get { return GeometryDef.SpatialReference; } }
 
