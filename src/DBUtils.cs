@@ -142,9 +142,8 @@ namespace ERG2012
         {
             string sSuffix;
 
-            // The comparison is ordinal, true only when Category sorts after "SHAPEFILE"; a
-            // category equal to it gets no suffix.
-            if ((pFWS as IDataset).Category.CompareTo("SHAPEFILE") > 0)
+            // Shapefile workspaces, whose Category begins with "Shapefile" in any case, get the suffix.
+            if ((pFWS as IDataset).Category.StartsWith("SHAPEFILE", StringComparison.OrdinalIgnoreCase))
                 sSuffix = ".shp";
             else
                 sSuffix = string.Empty;

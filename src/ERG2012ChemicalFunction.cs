@@ -144,6 +144,8 @@ namespace ERG2012
                     IProjectedCoordinateSystem UTMprj;
                     ISpatialReference UTMSpatialRef;
                     IPoint updPoint;
+                    m_booPrjFeet = false;
+                    m_booPrjIntFeet = false;
 
                     try
                     {
@@ -257,7 +259,7 @@ namespace ERG2012
                         catch
                         {
                             // Geographic, but still not with-in UTM zones.  Bow out.
-                            message.AddMessage("    Input is an unknown Coordinate system");
+                            message.AddError(1, "    Input is an unknown Coordinate system");
                             return;
                         }
                     }
@@ -300,9 +302,10 @@ namespace ERG2012
                     ipOutFeatureClass.AddField((IField)ipNewFieldEdit7);
 
                     IField ipField = new FieldClass();
-                    ipNewFieldEdit7.Name = "GuideNum";
-                    ipNewFieldEdit7.Type_2 = esriFieldType.esriFieldTypeInteger;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit7);
+                    IFieldEdit ipNewFieldEdit8 = (IFieldEdit)ipField;
+                    ipNewFieldEdit8.Name = "GuideNum";
+                    ipNewFieldEdit8.Type_2 = esriFieldType.esriFieldTypeInteger;
+                    ipOutFeatureClass.AddField(ipField);
 
  
                       

@@ -139,6 +139,8 @@ namespace ERG2012
 					double iso = 0;
 					double evac = 0;
 					IPoint prjPoint;
+					m_booPrjFeet = false;
+					m_booPrjIntFeet = false;
 					
 		
 					try
@@ -260,7 +262,7 @@ namespace ERG2012
 						catch
 						{
 							//input is unknown coordinate system
-							message.AddMessage("    Input is an unknown Coordinate system");
+							message.AddError(1, "    Input is an unknown Coordinate system");
 						// Any failure while building or projecting to UTM ends the run here,
 						// before any fields are added.
 						return;
@@ -306,9 +308,10 @@ namespace ERG2012
 					dateFieldEdit.Type = esriFieldType.esriFieldTypeString;
 					outFeatureClass.AddField(dateField);
 					IField guideNumField = new FieldClass();
-					dateFieldEdit.Name = "GuideNum";
-					dateFieldEdit.Type = esriFieldType.esriFieldTypeInteger;
-					outFeatureClass.AddField(dateField);
+					IFieldEdit2 guideNumFieldEdit = (IFieldEdit2)guideNumField;
+					guideNumFieldEdit.Name = "GuideNum";
+					guideNumFieldEdit.Type = esriFieldType.esriFieldTypeInteger;
+					outFeatureClass.AddField(guideNumField);
 					
 
 					//Get the placard ID
@@ -660,7 +663,7 @@ namespace ERG2012
 				param.DisplayName = "Placard ID";
 				param.Enabled = true;
 				param.Name = "placard_id";
-				param.ParameterType = esriGPParameterType.esriGPParameterTypeOptional;
+				param.ParameterType = esriGPParameterType.esriGPParameterTypeRequired;
 				m_Parameters.Add(param);
 
 				// Wind Bearing

@@ -16,7 +16,12 @@ namespace ERG2012.Tests
 
         private IGPMessages Run(double x, double y, string prj, string material, string dayNight, string size)
         {
-            return Host.Run("ERGByChemicalFunction", new Dictionary<string, string>
+            return Run(new EmergencyManagementGPFactory().GetFunction("ERGByChemicalFunction"), x, y, prj, material, dayNight, size);
+        }
+
+        private IGPMessages Run(IGPFunction tool, double x, double y, string prj, string material, string dayNight, string size)
+        {
+            return Host.Run(tool, new Dictionary<string, string>
             {
                 { "input_featureclass", Host.Incident(folder, x, y, prj) }, { "material_type", material },
                 { "wind_direction", "90" }, { "day_night", dayNight }, { "large_small", size }, { "out_featureclass", Output }
@@ -63,6 +68,18 @@ namespace ERG2012.Tests
         }
 
         [Fact]
+        public void TheSameToolRunOnFeetThenOnMetersLeavesTheMetersUnscaled()
+        {
+            IGPFunction tool = new EmergencyManagementGPFactory().GetFunction("ERGByChemicalFunction");
+            string feet = Host.Utm18Meters.Replace("UNIT[\"Meter\",1.0]]", "UNIT[\"Foot_US\",0.3048006096012192]]");
+            Assert.False(((IGPMessage)Run(tool, 1066000, 14107000, feet, "Chlorine", "Night", "Small")).IsError());
+            File.Delete(Output);
+
+            Assert.False(((IGPMessage)Run(tool, 325000, 4300000, Host.Utm18Meters, "Chlorine", "Night", "Small")).IsError());
+            Assert.Equal(2 * 60, Host.Zones(Output)[2].Geometry.EnvelopeInternal.Width, 6);
+        }
+
+        [Fact]
         public void ReprojectsGeographicInputToItsUtmZone()
         {
             IGPMessages messages = Run(-77, 38.9, Host.Wgs84, "Hydrogen sulfide", "Day", "Small");
@@ -89,10 +106,11 @@ namespace ERG2012.Tests
         }
 
         [Fact]
-        public void StopsOnAnUnknownSpatialReference()
+        public void StopsWithAnErrorOnAnUnknownSpatialReference()
         {
             IGPMessages messages = Run(100, 100, null, "Chlorine", "Night", "Small");
 
+            Assert.True(((IGPMessage)messages).IsError());
             Assert.Contains("Input is an unknown Coordinate system", Host.Text(messages));
             Assert.Empty(Host.Zones(Output));
         }

@@ -24,6 +24,24 @@ namespace ERG2012.Tests
             Assert.Null(DBUtils.CreateFeatureClassWS(workspace, name, esriGeometryType.esriGeometryPolygon, false, false, null));
         }
 
+        [Theory]
+        [InlineData("SHAPEFILE", "zones001.shp")]
+        [InlineData("Text File Workspace", "zones001")]
+        public void OnlyAShapefileWorkspaceGivesNamesTheShpSuffix(string category, string expected)
+        {
+            Assert.Equal(expected, DBUtils.GetUniqueFeatureClassName(new EmptyWorkspace { Category = category }, "zones"));
+        }
+
+        /// <summary>A workspace of the given category that holds no feature class.</summary>
+        private class EmptyWorkspace : IFeatureWorkspace, IDataset
+        {
+            public string Category { get; set; }
+            public ITable OpenTable(string name) { throw new NotSupportedException(); }
+            public IFeatureClass OpenFeatureClass(string name) { throw new FileNotFoundException(name); }
+            public IFeatureClass CreateFeatureClass(string name, IFields fields, ESRI.ArcGIS.esriSystem.UID clsid, ESRI.ArcGIS.esriSystem.UID extclsid,
+                esriFeatureType featureType, string shapeFieldName, string configKeyword) { throw new NotSupportedException(); }
+        }
+
         [Fact]
         public void GetUniqueFileNameSkipsAFileThatExists()
         {

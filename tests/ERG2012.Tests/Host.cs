@@ -46,7 +46,12 @@ namespace ERG2012.Tests
         /// <summary>Sets the values, validates and, when that passes, executes; gives the messages.</summary>
         internal static IGPMessages Run(string tool, IDictionary<string, string> values)
         {
-            IGPFunction function = new EmergencyManagementGPFactory().GetFunction(tool);
+            return Run(new EmergencyManagementGPFactory().GetFunction(tool), values);
+        }
+
+        /// <summary>Runs a tool object the host already holds, as when it runs the same tool again.</summary>
+        internal static IGPMessages Run(IGPFunction function, IDictionary<string, string> values)
+        {
             IArray parameters = function.ParameterInfo;
             foreach (var value in values)
                 Functions.GetParameterValueByName(parameters, value.Key).SetAsText(value.Value);

@@ -14,11 +14,11 @@ namespace ERG2012.Tests
 
         private string Output { get { return Path.Combine(folder, "zones.shp"); } }
 
-        private IGPMessages Run(string placard)
+        private IGPMessages Run(string placard, string prj = Host.Utm18Meters)
         {
             return Host.Run("ERGByPlacardFunction", new Dictionary<string, string>
             {
-                { "input_featureclass", Host.Incident(folder, 325000, 4300000, Host.Utm18Meters) }, { "placard_id", placard },
+                { "input_featureclass", Host.Incident(folder, 325000, 4300000, prj) }, { "placard_id", placard },
                 { "wind_direction", "0" }, { "day_night", "Night" }, { "large_small", "Large" }, { "out_featureclass", Output }
             });
         }
@@ -40,23 +40,26 @@ namespace ERG2012.Tests
         }
 
         [Fact]
-        public void AnEmptyPlacardPassesValidationAndEndsInAnErrorWithNothingWritten()
+        public void StopsWithAnErrorOnAnUnknownSpatialReference()
         {
-            IGPMessages messages = Run("");
+            IGPMessages messages = Run("1955", null);
 
             Assert.True(((IGPMessage)messages).IsError());
-            Assert.Contains("Get input source points", Host.Text(messages));
+            Assert.Contains("Input is an unknown Coordinate system", Host.Text(messages));
             Assert.Empty(Host.Zones(Output));
         }
 
         [Fact]
-        public void APlacardTheTableLacksIsRefused()
+        public void AnEmptyOrUnknownPlacardIsRefused()
         {
-            IGPMessages messages = Run("9999");
+            foreach (string placard in new[] { "", "9999" })
+            {
+                IGPMessages messages = Run(placard);
 
-            Assert.True(((IGPMessage)messages).IsError());
-            Assert.StartsWith("Placard ID", Host.Text(messages));
-            Assert.Empty(Host.Zones(Output));
+                Assert.True(((IGPMessage)messages).IsError());
+                Assert.StartsWith("Placard ID", Host.Text(messages));
+                Assert.Empty(Host.Zones(Output));
+            }
         }
     }
 }
