@@ -14,6 +14,8 @@ namespace ERG2012.Tests
 
         private string Output { get { return Path.Combine(folder, "zones.shp"); } }
 
+        private static readonly string UsFeet = Host.Utm18Meters.Replace("UNIT[\"Meter\",1.0]]", "UNIT[\"Foot_US\",0.3048006096012192]]");
+
         private IGPMessages Run(double x, double y, string prj, string material, string dayNight, string size)
         {
             return Run(new EmergencyManagementGPFactory().GetFunction("ERGByChemicalFunction"), x, y, prj, material, dayNight, size);
@@ -59,9 +61,7 @@ namespace ERG2012.Tests
         [Fact]
         public void ScalesTheTableMetersIntoUsFeet()
         {
-            string feet = Host.Utm18Meters.Replace("UNIT[\"Meter\",1.0]]", "UNIT[\"Foot_US\",0.3048006096012192]]");
-
-            Assert.False(((IGPMessage)Run(1066000, 14107000, feet, "Chlorine", "Night", "Small")).IsError());
+            Assert.False(((IGPMessage)Run(1066000, 14107000, UsFeet, "Chlorine", "Night", "Small")).IsError());
             Feature[] zones = Host.Zones(Output);
             Assert.Equal(2 * 60 * 3.2808333, zones[2].Geometry.EnvelopeInternal.Width, 6);
             Assert.Equal(1600 * 3.2808333, zones[1].Geometry.EnvelopeInternal.Width, 6);
@@ -71,8 +71,7 @@ namespace ERG2012.Tests
         public void TheSameToolRunOnFeetThenOnMetersLeavesTheMetersUnscaled()
         {
             IGPFunction tool = new EmergencyManagementGPFactory().GetFunction("ERGByChemicalFunction");
-            string feet = Host.Utm18Meters.Replace("UNIT[\"Meter\",1.0]]", "UNIT[\"Foot_US\",0.3048006096012192]]");
-            Assert.False(((IGPMessage)Run(tool, 1066000, 14107000, feet, "Chlorine", "Night", "Small")).IsError());
+            Assert.False(((IGPMessage)Run(tool, 1066000, 14107000, UsFeet, "Chlorine", "Night", "Small")).IsError());
             File.Delete(Output);
 
             Assert.False(((IGPMessage)Run(tool, 325000, 4300000, Host.Utm18Meters, "Chlorine", "Night", "Small")).IsError());
