@@ -131,8 +131,8 @@ namespace ERG2012
                     IFeatureClass ipOutFeatureClass = null;
                     ISpatialReference pOutSpatialReference = null;
  #region "Projecting Input Features"
-                    double modDistance = 0;
-                    double modRadius = 0;
+                    double modIsolationRadius = 0;
+                    double modDownwindDistance = 0;
                     IPoint projPoint;
 
                     IProjectedCoordinateSystem inSR = null;
@@ -162,15 +162,15 @@ namespace ERG2012
                         // m becomes 3280.83 US feet.
                         if (inSR.CoordinateUnit.Name == "Foot_US")
                         {
-                            modDistance = modDistance * 3.2808333;
-                            modRadius = modRadius * 3.2808333;
+                            modIsolationRadius = modIsolationRadius * 3.2808333;
+                            modDownwindDistance = modDownwindDistance * 3.2808333;
                             m_booPrjFeet = true;
                             message.AddMessage("   Units of measure are in US feet, converting to meters");
                         }
                         else if (inSR.CoordinateUnit.Name == "Foot")
                         {
-                            modDistance = modDistance * 3.2808399;
-                            modRadius = modRadius * 3.2808399;
+                            modIsolationRadius = modIsolationRadius * 3.2808399;
+                            modDownwindDistance = modDownwindDistance * 3.2808399;
                             m_booPrjIntFeet = true;
                             message.AddMessage("   Units of measure are in International feet, converting to meters");
                         }
@@ -342,29 +342,28 @@ namespace ERG2012
                     // other than "Day" uses the night columns.
                     if (strLargeSmall == "Small")
                     {
-                        // modDistance holds the radius of the circle around the point. modRadius
-                        // holds the downwind length. Both are read in meters.
-                        modDistance = (double)ipRow.get_Value(ipRow.Fields.FindField("SM_RAD"));
+                        // Both distances are read in meters.
+                        modIsolationRadius = (double)ipRow.get_Value(ipRow.Fields.FindField("SM_RAD"));
                         if (strDayNight == "Day")
                         {
-                            modRadius = (double)ipRow.get_Value(ipRow.Fields.FindField("SMDWD_DAY"));
+                            modDownwindDistance = (double)ipRow.get_Value(ipRow.Fields.FindField("SMDWD_DAY"));
                         }
                         else
                         {
-                            modRadius = (double)ipRow.get_Value(ipRow.Fields.FindField("SMDWD_NITE"));
+                            modDownwindDistance = (double)ipRow.get_Value(ipRow.Fields.FindField("SMDWD_NITE"));
                         }
 
                     }
                     else
                     {
-                        modDistance = (double)ipRow.get_Value(ipRow.Fields.FindField("LG_RAD"));
+                        modIsolationRadius = (double)ipRow.get_Value(ipRow.Fields.FindField("LG_RAD"));
                         if (strDayNight == "Day")
                         {
-                            modRadius = (double)ipRow.get_Value(ipRow.Fields.FindField("LGDWD_DAY"));
+                            modDownwindDistance = (double)ipRow.get_Value(ipRow.Fields.FindField("LGDWD_DAY"));
                         }
                         else
                         {
-                            modRadius = (double)ipRow.get_Value(ipRow.Fields.FindField("LGDWD_NITE"));
+                            modDownwindDistance = (double)ipRow.get_Value(ipRow.Fields.FindField("LGDWD_NITE"));
                         }                        
                     
                     }
@@ -373,19 +372,19 @@ namespace ERG2012
                     // one of the two flags is set in a run.
                     if (m_booPrjFeet)
                     {
-                        modRadius = modRadius * 3.2808333;
-                        modDistance = modDistance * 3.2808333;
+                        modDownwindDistance = modDownwindDistance * 3.2808333;
+                        modIsolationRadius = modIsolationRadius * 3.2808333;
                     }
                     if (m_booPrjIntFeet)
                     {
-                        modRadius = modRadius * 3.2808399;
-                        modDistance = modDistance * 3.2808399;
+                        modDownwindDistance = modDownwindDistance * 3.2808399;
+                        modIsolationRadius = modIsolationRadius * 3.2808399;
                     } 
 
 
                     ITopologicalOperator ipInsideIsolationTopo = (ITopologicalOperator)projPoint;
                     // Zone 1, the initial isolation circle around the incident point.
-                    IPolygon ipInsideIsolationPoly = (IPolygon)ipInsideIsolationTopo.Buffer(modDistance);
+                    IPolygon ipInsideIsolationPoly = (IPolygon)ipInsideIsolationTopo.Buffer(modIsolationRadius);
 
 
                     // Converts a compass bearing (clockwise from north) into a math angle
@@ -393,7 +392,7 @@ namespace ERG2012
                     // 270 becomes -180. Negative results are still valid angles for the
                     // trigonometry.
                     dWindDirection = (dWindDirection - 90) * -1;
-                    IPoint ipTargetPoint = ConstructAngleDistance((IPoint)projPoint, dWindDirection, modRadius);
+                    IPoint ipTargetPoint = ConstructAngleDistance((IPoint)projPoint, dWindDirection, modDownwindDistance);
 
                     // The two perpendiculars lie 90 degrees to either side of the wind line.
                     // Results above 360 are wrapped. Negative values pass through unchanged, which
@@ -409,13 +408,13 @@ namespace ERG2012
                         dbPerpAngle2 = dbPerpAngle2 - 360;
                     }
 
-                    // The downwind area is a rectangle, modRadius long along the wind and
-                    // modRadius wide, with half of the width on each side of the wind line.
-                    IPoint ipPerpPoint1 = ConstructAngleDistance((IPoint)projPoint, dbPerpAngle, modRadius / 2);
-                    IPoint ipPerpPoint2 = ConstructAngleDistance((IPoint)projPoint, dbPerpAngle2, modRadius / 2);
+                    // The downwind area is a rectangle, modDownwindDistance long along the wind and
+                    // modDownwindDistance wide, with half of the width on each side of the wind line.
+                    IPoint ipPerpPoint1 = ConstructAngleDistance((IPoint)projPoint, dbPerpAngle, modDownwindDistance / 2);
+                    IPoint ipPerpPoint2 = ConstructAngleDistance((IPoint)projPoint, dbPerpAngle2, modDownwindDistance / 2);
 
-                    IPoint ipPerpPoint3 = ConstructAngleDistance((IPoint)ipTargetPoint, dbPerpAngle, modRadius / 2);
-                    IPoint ipPerpPoint4 = ConstructAngleDistance((IPoint)ipTargetPoint, dbPerpAngle2, modRadius / 2);
+                    IPoint ipPerpPoint3 = ConstructAngleDistance((IPoint)ipTargetPoint, dbPerpAngle, modDownwindDistance / 2);
+                    IPoint ipPerpPoint4 = ConstructAngleDistance((IPoint)ipTargetPoint, dbPerpAngle2, modDownwindDistance / 2);
 
                     IPointCollection ipTargetPointCollection = new PolygonClass();
 
@@ -444,22 +443,22 @@ namespace ERG2012
                     
 
                     // Features are stored in the order zone 3, then zone 2, then zone 1.
-                    IFeature ipDW2DownWindIsoFeatureBuffer = ipOutFeatureClass.CreateFeature();
-                    ipDW2DownWindIsoFeatureBuffer.Shape = ipDownWindIsolationPoly;
+                    IFeature ipDownWindIsoFeatureBuffer = ipOutFeatureClass.CreateFeature();
+                    ipDownWindIsoFeatureBuffer.Shape = ipDownWindIsolationPoly;
                     // ERGZone codes: 1 is the initial circle, 2 is the downwind rectangle, and 3
                     // is their union.
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("ERGZone"), 3);
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("ERGZone"), 3);
                     // The origin is stored in the output coordinate system. After the UTM path
                     // these values are UTM coordinates, not degrees.
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("XOrigin"), projPoint.X);
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("YOrigin"), projPoint.Y);
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("Material"), strMaterialType);
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("XOrigin"), projPoint.X);
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("YOrigin"), projPoint.Y);
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("Material"), strMaterialType);
 
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("SpillTime"), strDayNight);
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("SpillSize"), strLargeSmall);
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("Date"), System.DateTime.Now);
-                    ipDW2DownWindIsoFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("GuideNum"), iGuideNum);
-                    ipDW2DownWindIsoFeatureBuffer.Store();
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("SpillTime"), strDayNight);
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("SpillSize"), strLargeSmall);
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("Date"), System.DateTime.Now);
+                    ipDownWindIsoFeatureBuffer.set_Value(ipDownWindIsoFeatureBuffer.Fields.FindField("GuideNum"), iGuideNum);
+                    ipDownWindIsoFeatureBuffer.Store();
 
 
                     message.AddMessage("   Created Feature that represents union of Initial buffer and isolation distance");
@@ -467,8 +466,8 @@ namespace ERG2012
                     IFeature ipSimpleIsoFeature = ipOutFeatureClass.CreateFeature();
                     ipSimpleIsoFeature.Shape = ipTargetIsolationPoly;
                     ipSimpleIsoFeature.set_Value(ipSimpleIsoFeature.Fields.FindField("ERGZone"), 2);
-                    ipSimpleIsoFeature.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("XOrigin"), projPoint.X);
-                    ipSimpleIsoFeature.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("YOrigin"), projPoint.Y);
+                    ipSimpleIsoFeature.set_Value(ipSimpleIsoFeature.Fields.FindField("XOrigin"), projPoint.X);
+                    ipSimpleIsoFeature.set_Value(ipSimpleIsoFeature.Fields.FindField("YOrigin"), projPoint.Y);
                     ipSimpleIsoFeature.set_Value(ipSimpleIsoFeature.Fields.FindField("Material"), strMaterialType);
 
                     ipSimpleIsoFeature.set_Value(ipSimpleIsoFeature.Fields.FindField("SpillTime"), strDayNight);
@@ -483,8 +482,8 @@ namespace ERG2012
                     IFeature ipInitialFeatureBuffer = ipOutFeatureClass.CreateFeature();
                     ipInitialFeatureBuffer.Shape = ipInsideIsolationPoly;
                     ipInitialFeatureBuffer.set_Value(ipInitialFeatureBuffer.Fields.FindField("ERGZone"), 1);
-                    ipInitialFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("XOrigin"), projPoint.X);
-                    ipInitialFeatureBuffer.set_Value(ipDW2DownWindIsoFeatureBuffer.Fields.FindField("YOrigin"), projPoint.Y);
+                    ipInitialFeatureBuffer.set_Value(ipInitialFeatureBuffer.Fields.FindField("XOrigin"), projPoint.X);
+                    ipInitialFeatureBuffer.set_Value(ipInitialFeatureBuffer.Fields.FindField("YOrigin"), projPoint.Y);
                     ipInitialFeatureBuffer.set_Value(ipInitialFeatureBuffer.Fields.FindField("Material"), strMaterialType);
 
                     ipInitialFeatureBuffer.set_Value(ipInitialFeatureBuffer.Fields.FindField("SpillTime"), strDayNight);
