@@ -429,7 +429,7 @@ namespace ERG2012
 					// (counterclockwise from east). Bearing 0 gives 90, and bearing 90 gives 0.
 					// Bearings above 90 give negative angles, which trigonometry still handles.
 					angle =  (angle - 90) * -1;
-					IPoint inPoint = ConstructAngleDistance(prjPoint, angle, evac); 
+					IPoint targetPoint = ConstructAngleDistance(prjPoint, angle, evac); 
 					// angle2 and angleB are the directions perpendicular to the wind, to the left
 					// and right. Wrapping above 360 only normalizes them; the direction is the
 					// same either way.
@@ -446,8 +446,8 @@ namespace ERG2012
 					// 500 from the line.
 					IPoint p1 = ConstructAngleDistance(prjPoint, angle2, (evac/2));
 					IPoint p2 = ConstructAngleDistance(prjPoint, angleB, (evac/2));
-					IPoint p3 = ConstructAngleDistance(inPoint, angle2, (evac/2));
-					IPoint p4 = ConstructAngleDistance(inPoint, angleB, (evac/2)); 
+					IPoint p3 = ConstructAngleDistance(targetPoint, angle2, (evac/2));
+					IPoint p4 = ConstructAngleDistance(targetPoint, angleB, (evac/2)); 
 
 					IPointCollection pointCollection = new PolygonClass();
 					object missing = Type.Missing;
@@ -458,7 +458,7 @@ namespace ERG2012
 					pointCollection.AddPoint(prjPoint,ref missing,ref missing);
 					pointCollection.AddPoint(p1,ref missing,ref missing);
 					pointCollection.AddPoint(p3,ref missing,ref missing);
-					pointCollection.AddPoint(inPoint,ref missing,ref missing);
+					pointCollection.AddPoint(targetPoint,ref missing,ref missing);
 					pointCollection.AddPoint(p4,ref missing,ref missing);
 					pointCollection.AddPoint(p2,ref missing,ref missing);
 					pointCollection.AddPoint(prjPoint,ref missing,ref missing);
@@ -617,25 +617,25 @@ namespace ERG2012
 				// Placard ID- specifies the placard ID to use as a query into the lookup table
 				param = new GPParameterClass();
 				param.DataType = new GPStringTypeClass() as IGPDataType;
-				IGPString param5Value = new GPStringClass();
+				IGPString placardValue = new GPStringClass();
 				IGPCodedValueDomain domainPlacard_ID = new GPCodedValueDomainClass();
 
 
 				// Open the table to populate the placard values
-				IWorkspaceFactory placardWorkCAD_WaterFact;
-				IWorkspace placardWorkCAD_Water;
-				IFeatureWorkspace pPlacard_FWorkWater ;
+				IWorkspaceFactory lookupWorkspaceFact;
+				IWorkspace lookupWorkspace;
+				IFeatureWorkspace lookupFeatureWorkspace;
 
 
 				// Open the lookup table in the install folder
-				placardWorkCAD_WaterFact = new ShapefileWorkspaceFactoryClass();
+				lookupWorkspaceFact = new ShapefileWorkspaceFactoryClass();
 				// The lookup DBF is opened from the folder where the DLL is registered. If the
 				// path is empty, this opens a relative location.
-				placardWorkCAD_Water = placardWorkCAD_WaterFact.OpenFromFile(@m_installPath , 0);
-				pPlacard_FWorkWater = (IFeatureWorkspace)placardWorkCAD_Water;
+				lookupWorkspace = lookupWorkspaceFact.OpenFromFile(m_installPath, 0);
+				lookupFeatureWorkspace = (IFeatureWorkspace)lookupWorkspace;
 
 
-				m_sourceTable = pPlacard_FWorkWater.OpenTable("ERG2012LookupTable.dbf");
+				m_sourceTable = lookupFeatureWorkspace.OpenTable("ERG2012LookupTable.dbf");
 
 				IQueryFilter qfMaterial = new QueryFilter();
 				ICursor crsMaterial = m_sourceTable.Search(qfMaterial, true);
@@ -657,7 +657,7 @@ namespace ERG2012
 
 			  
 				param.Domain = domainPlacard_ID as IGPDomain;
-				param.Value = param5Value as IGPValue;
+				param.Value = placardValue as IGPValue;
 
 				param.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
 				param.DisplayName = "Placard ID";
@@ -669,14 +669,14 @@ namespace ERG2012
 				// Wind Bearing
 				param = new GPParameterClass();
 				param.DataType = new GPDoubleTypeClass() as IGPDataType;
-				IGPDouble param12Value = new GPDoubleClass();
+				IGPDouble windValue = new GPDoubleClass();
 				IRangeDomain domain = new GPRangeDomainClass();
 				// Bearings are limited to 0 through 360 degrees. Both 0 and 360 mean the wind is
 				// blowing toward north.
 				domain.MinValue = 0;
 				domain.MaxValue = 360;
 				param.Domain = domain as IGPDomain;
-				param.Value = param12Value as IGPValue;
+				param.Value = windValue as IGPValue;
 
 				param.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
 				param.DisplayName = "Wind Bearing (direction blowing to, 0 - 360)";
@@ -688,12 +688,12 @@ namespace ERG2012
 				// Day/night
 				param = new GPParameterClass();
 				param.DataType = new GPStringTypeClass() as IGPDataType;
-				IGPString param14Value = new GPStringClass();
+				IGPString dayNightValue = new GPStringClass();
 				IGPCodedValueDomain domain1 = new GPCodedValueDomainClass();
 				domain1.AddStringCode("Day","Day");
 				domain1.AddStringCode("Night","Night");
 				param.Domain = domain1 as IGPDomain;
-				param.Value = param14Value as IGPValue;
+				param.Value = dayNightValue as IGPValue;
 
 				param.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
 				param.DisplayName = "Day or Night incident";
@@ -705,12 +705,12 @@ namespace ERG2012
 				// Large or small
 				param = new GPParameterClass();
 				param.DataType = new GPStringTypeClass() as IGPDataType;
-				IGPString param15Value = new GPStringClass();
+				IGPString spillSizeValue = new GPStringClass();
 				IGPCodedValueDomain domain2 = new GPCodedValueDomainClass();
 				domain2.AddStringCode("Large","Large");
 				domain2.AddStringCode("Small","Small");
 				param.Domain = domain2 as IGPDomain;
-				param.Value = param15Value as IGPValue;
+				param.Value = spillSizeValue as IGPValue;
 
 				param.Direction = esriGPParameterDirection.esriGPParameterDirectionInput;
 				param.DisplayName = "Large or Small spill";
