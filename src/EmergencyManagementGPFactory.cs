@@ -101,8 +101,7 @@ namespace ERG2012
           IUID uid = new UIDClass();
           // This string matches the ProgId attribute on the class; keep the two in step.
           uid.Value = "ERG2012.EmergencyManagementGPFactory";
-          UID u2 = (UID)uid;
-          return u2;
+          return (UID)uid;
       }
     }
 
@@ -117,27 +116,27 @@ namespace ERG2012
       // the final return of null.
       if (Name == "ERGByChemicalFunction")
       {
-          System.Collections.IDictionaryEnumerator IGPFunctionEnum = m_gpFunctionCollection.GetEnumerator();
-          while (IGPFunctionEnum.MoveNext())
+          IDictionaryEnumerator functionEnum = m_gpFunctionCollection.GetEnumerator();
+          while (functionEnum.MoveNext())
           {
               // Values are the name strings added in the constructor, so ToString returns them
               // unchanged.
-              if (IGPFunctionEnum.Value.ToString() == "ERGByChemicalFunction")
+              if (functionEnum.Value.ToString() == "ERGByChemicalFunction")
               {
               // The same instance is handed out on every call, since the tools are created once
               // per factory.
-              return (IGPFunction)IGPFunctionEnum.Key;
+              return (IGPFunction)functionEnum.Key;
               }
           }
       }
       if (Name == "ERGByPlacardFunction")
       {
-          System.Collections.IDictionaryEnumerator IGPFunctionEnum1 = m_gpFunctionCollection.GetEnumerator();
-          while (IGPFunctionEnum1.MoveNext())
+          IDictionaryEnumerator functionEnum = m_gpFunctionCollection.GetEnumerator();
+          while (functionEnum.MoveNext())
           {
-              if (IGPFunctionEnum1.Value.ToString() == "ERGByPlacardFunction")
+              if (functionEnum.Value.ToString() == "ERGByPlacardFunction")
               {
-                  return (IGPFunction)IGPFunctionEnum1.Key;
+                  return (IGPFunction)functionEnum.Key;
               }
           }
       }
@@ -164,24 +163,24 @@ namespace ERG2012
     {
       if (Name == "ERGByChemicalFunction")
       {
-          IDictionaryEnumerator IGPFunctionEnum = m_gpFunctionCollection.GetEnumerator();
-          while (IGPFunctionEnum.MoveNext())
+          IDictionaryEnumerator functionEnum = m_gpFunctionCollection.GetEnumerator();
+          while (functionEnum.MoveNext())
           {
-              if (IGPFunctionEnum.Value.ToString() == "ERGByChemicalFunction")
+              if (functionEnum.Value.ToString() == "ERGByChemicalFunction")
               {
-                  return Functions.GetFunctionName((IGPFunction)IGPFunctionEnum.Key);
+                  return Functions.GetFunctionName((IGPFunction)functionEnum.Key);
               }
           }
       }
 
       if (Name == "ERGByPlacardFunction")
       {
-          System.Collections.IDictionaryEnumerator IGPFunctionEnum1 = m_gpFunctionCollection.GetEnumerator();
-          while (IGPFunctionEnum1.MoveNext())
+          IDictionaryEnumerator functionEnum = m_gpFunctionCollection.GetEnumerator();
+          while (functionEnum.MoveNext())
           {
-              if (IGPFunctionEnum1.Value.ToString() == "ERGByPlacardFunction")
+              if (functionEnum.Value.ToString() == "ERGByPlacardFunction")
               {
-                  return Functions.GetFunctionName((IGPFunction)IGPFunctionEnum1.Key);
+                  return Functions.GetFunctionName((IGPFunction)functionEnum.Key);
               }
           }
       }
@@ -206,20 +205,20 @@ namespace ERG2012
       // One object serves as IArray while adding and as IEnumGPName on return.
       IArray toolsFactoryNameArray = new EnumGPNameClass();
 
-      IDictionaryEnumerator IGPFunctionEnum2 = m_gpFunctionCollection.GetEnumerator();
-      while (IGPFunctionEnum2.MoveNext())
+      IDictionaryEnumerator functionEnum = m_gpFunctionCollection.GetEnumerator();
+      while (functionEnum.MoveNext())
       {
           // Names come out in Hashtable enumeration order, which need not match the order they
           // were added; entries with any other name are skipped.
-          if (IGPFunctionEnum2.Value.ToString() == "ERGByChemicalFunction")
+          if (functionEnum.Value.ToString() == "ERGByChemicalFunction")
           {
-              object toolFactoryName = Functions.GetFunctionName((IGPFunction)IGPFunctionEnum2.Key);
+              object toolFactoryName = Functions.GetFunctionName((IGPFunction)functionEnum.Key);
               //append them all together
               toolsFactoryNameArray.Add(toolFactoryName);
           }
-          if (IGPFunctionEnum2.Value.ToString() == "ERGByPlacardFunction")
+          if (functionEnum.Value.ToString() == "ERGByPlacardFunction")
           {
-              object toolFactoryName2 = Functions.GetFunctionName((IGPFunction)IGPFunctionEnum2.Key);
+              object toolFactoryName2 = Functions.GetFunctionName((IGPFunction)functionEnum.Key);
               //append them all together
               toolsFactoryNameArray.Add(toolFactoryName2);
           }
