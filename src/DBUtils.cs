@@ -77,7 +77,6 @@ namespace ERG2012
                 IGeometryDefEdit pGeomDef;
 
                 pFs = new FieldsClass();
-                pF = new FieldClass();
                 pGeomDef = new GeometryDefClass();
 
                 pGeomDef.GeometryType_2 = shapeType;

@@ -200,7 +200,7 @@ namespace ERG2012
                             // Computes the UTM zone from longitude in decimal degrees. For
                             // example, X = -77 gives (-80 / 6) + 0.5 = -12.83, floor -13, plus 31,
                             // so zone 18.
-                            UTMNum = (int)System.Math.Floor((System.Convert.ToDouble(inPoint.X) - 3) / 6 + 0.5) + 31;
+                            UTMNum = (int)System.Math.Floor((inPoint.X - 3) / 6 + 0.5) + 31;
                             // Longitude 180 would give zone 61, so the zone is capped at 60.
                             if (UTMNum > 60)
                             {
@@ -235,7 +235,7 @@ namespace ERG2012
 
                             // The code string is turned into the factory code of the UTM projected
                             // coordinate system for this zone.
-                            UTMprj = SpatialRefFact.CreateProjectedCoordinateSystem((int)System.Convert.ToInt16(UTMString));
+                            UTMprj = SpatialRefFact.CreateProjectedCoordinateSystem(System.Convert.ToInt16(UTMString));
 
                             // Sets the false origin and XY units on the new system before the
                             // point is projected into it.
@@ -249,7 +249,6 @@ namespace ERG2012
                             // geographic input, for both the geometry and the output feature
                             // class.
                             projPoint = updPoint;
-                            projPoint.SpatialReference = updPoint.SpatialReference;
 
                             pOutSpatialReference = updPoint.SpatialReference;
                             ipOutFeatureClass = CreateOutputFeatureClass((IDatasetName)outFeatureClassName, updPoint.SpatialReference, ref message);
@@ -269,37 +268,37 @@ namespace ERG2012
                     IFieldEdit ipNewFieldEdit = new FieldClass();
                     ipNewFieldEdit.Name = "ERGZone";
                     ipNewFieldEdit.Type_2 = esriFieldType.esriFieldTypeInteger;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit);
+                    ipOutFeatureClass.AddField(ipNewFieldEdit);
 
                     IFieldEdit ipNewFieldEdit2 = new FieldClass();
                     ipNewFieldEdit2.Name = "XOrigin";
                     ipNewFieldEdit2.Type_2 = esriFieldType.esriFieldTypeDouble;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit2);
+                    ipOutFeatureClass.AddField(ipNewFieldEdit2);
 
                     IFieldEdit ipNewFieldEdit3 = new FieldClass();
                     ipNewFieldEdit3.Name = "YOrigin";
                     ipNewFieldEdit3.Type_2 = esriFieldType.esriFieldTypeDouble;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit3);
+                    ipOutFeatureClass.AddField(ipNewFieldEdit3);
 
                     IFieldEdit ipNewFieldEdit4 = new FieldClass();
                     ipNewFieldEdit4.Name = "Material";
                     ipNewFieldEdit4.Type_2 = esriFieldType.esriFieldTypeString;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit4);
+                    ipOutFeatureClass.AddField(ipNewFieldEdit4);
 
                     IFieldEdit ipNewFieldEdit5 = new FieldClass();
                     ipNewFieldEdit5.Name = "SpillTime";
                     ipNewFieldEdit5.Type_2 = esriFieldType.esriFieldTypeString;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit5);
+                    ipOutFeatureClass.AddField(ipNewFieldEdit5);
 
                     IFieldEdit ipNewFieldEdit6 = new FieldClass();
                     ipNewFieldEdit6.Name = "SpillSize";
                     ipNewFieldEdit6.Type_2 = esriFieldType.esriFieldTypeString;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit6);
+                    ipOutFeatureClass.AddField(ipNewFieldEdit6);
 
                     IFieldEdit ipNewFieldEdit7 = new FieldClass();
                     ipNewFieldEdit7.Name = "Date";
                     ipNewFieldEdit7.Type_2 = esriFieldType.esriFieldTypeString;
-                    ipOutFeatureClass.AddField((IField)ipNewFieldEdit7);
+                    ipOutFeatureClass.AddField(ipNewFieldEdit7);
 
                     IField ipField = new FieldClass();
                     IFieldEdit ipNewFieldEdit8 = (IFieldEdit)ipField;
@@ -392,7 +391,7 @@ namespace ERG2012
                     // 270 becomes -180. Negative results are still valid angles for the
                     // trigonometry.
                     dWindDirection = (dWindDirection - 90) * -1;
-                    IPoint ipTargetPoint = ConstructAngleDistance((IPoint)projPoint, dWindDirection, modDownwindDistance);
+                    IPoint ipTargetPoint = ConstructAngleDistance(projPoint, dWindDirection, modDownwindDistance);
 
                     // The two perpendiculars lie 90 degrees to either side of the wind line.
                     // Results above 360 are wrapped. Negative values pass through unchanged, which
@@ -410,11 +409,11 @@ namespace ERG2012
 
                     // The downwind area is a rectangle, modDownwindDistance long along the wind and
                     // modDownwindDistance wide, with half of the width on each side of the wind line.
-                    IPoint ipPerpPoint1 = ConstructAngleDistance((IPoint)projPoint, dbPerpAngle, modDownwindDistance / 2);
-                    IPoint ipPerpPoint2 = ConstructAngleDistance((IPoint)projPoint, dbPerpAngle2, modDownwindDistance / 2);
+                    IPoint ipPerpPoint1 = ConstructAngleDistance(projPoint, dbPerpAngle, modDownwindDistance / 2);
+                    IPoint ipPerpPoint2 = ConstructAngleDistance(projPoint, dbPerpAngle2, modDownwindDistance / 2);
 
-                    IPoint ipPerpPoint3 = ConstructAngleDistance((IPoint)ipTargetPoint, dbPerpAngle, modDownwindDistance / 2);
-                    IPoint ipPerpPoint4 = ConstructAngleDistance((IPoint)ipTargetPoint, dbPerpAngle2, modDownwindDistance / 2);
+                    IPoint ipPerpPoint3 = ConstructAngleDistance(ipTargetPoint, dbPerpAngle, modDownwindDistance / 2);
+                    IPoint ipPerpPoint4 = ConstructAngleDistance(ipTargetPoint, dbPerpAngle2, modDownwindDistance / 2);
 
                     IPointCollection ipTargetPointCollection = new PolygonClass();
 
@@ -429,7 +428,7 @@ namespace ERG2012
                     ipTargetPointCollection.AddPoint(ipTargetPoint, ref obj, ref obj);
                     ipTargetPointCollection.AddPoint(ipPerpPoint4, ref obj, ref obj);
                     ipTargetPointCollection.AddPoint(ipPerpPoint2, ref obj, ref obj);
-                    ipTargetPointCollection.AddPoint(projPoint, ref obj, ref obj); ;
+                    ipTargetPointCollection.AddPoint(projPoint, ref obj, ref obj);
 
                     IPolygon ipTargetIsolationPoly = (IPolygon)ipTargetPointCollection;
                     ITopologicalOperator ipTargetIsolationSimplePoly = (ITopologicalOperator)ipTargetIsolationPoly;

@@ -182,7 +182,7 @@ namespace ERG2012
 						else
 						{
 							// Any linear unit other than these three stops the tool before
-							// anything is written to the output.
+							// any zone is written to the output.
 							message.AddError(1,"Units of input data must be in Feet or Meters.  This tool will not work with your units");
 							return;
 						}
@@ -203,7 +203,7 @@ namespace ERG2012
 							// Picks the 6-degree UTM zone from longitude. For example, X = -117
 							// gives floor(-120/6 + 0.5) + 31 = floor(-19.5) + 31 = 11. Longitude
 							// 180 would give 61, so the zone is clamped to 60.
-							int UTMZone = Convert.ToInt32(Math.Floor((Convert.ToDouble(latLongPoint.X) - 3) / 6.0 + 0.5) + 31);
+							int UTMZone = Convert.ToInt32(Math.Floor((latLongPoint.X - 3) / 6.0 + 0.5) + 31);
 							if (UTMZone > 60)
 								UTMZone = 60;
 							message.AddMessage("   UTM ZONE: " + UTMZone.ToString());
@@ -234,7 +234,7 @@ namespace ERG2012
 									wKID = Convert.ToInt16("327" + UTMZone.ToString());
 							}
                         
-							IProjectedCoordinateSystem utmCoordSys = spatRefFact.CreateProjectedCoordinateSystem(Convert.ToInt32(wKID));
+							IProjectedCoordinateSystem utmCoordSys = spatRefFact.CreateProjectedCoordinateSystem(wKID);
 							// A false origin of 0,0 with 1000 units per map unit gives a
 							// coordinate resolution of a thousandth of a meter.
 							utmCoordSys.SetFalseOriginAndUnits(0,0,1000);  
@@ -247,8 +247,6 @@ namespace ERG2012
 							// The point is tagged with its geographic reference before projecting.
 							// Project needs a known source reference to transform into UTM meters.
 							prjPoint.Project(utmSpatRef);
-
-							prjPoint.SpatialReference = prjPoint.SpatialReference;
 
 							// From here on, the output class and all buffering use the UTM
 							// reference, so iso and evac stay in meters without conversion.
@@ -616,7 +614,7 @@ namespace ERG2012
 
 				// Placard ID- specifies the placard ID to use as a query into the lookup table
 				param = new GPParameterClass();
-				param.DataType = new GPStringTypeClass() as IGPDataType;
+				param.DataType = new GPStringTypeClass();
 				IGPString placardValue = new GPStringClass();
 				IGPCodedValueDomain domainPlacard_ID = new GPCodedValueDomainClass();
 
@@ -668,7 +666,7 @@ namespace ERG2012
 
 				// Wind Bearing
 				param = new GPParameterClass();
-				param.DataType = new GPDoubleTypeClass() as IGPDataType;
+				param.DataType = new GPDoubleTypeClass();
 				IGPDouble windValue = new GPDoubleClass();
 				IRangeDomain domain = new GPRangeDomainClass();
 				// Bearings are limited to 0 through 360 degrees. Both 0 and 360 mean the wind is
@@ -687,7 +685,7 @@ namespace ERG2012
 
 				// Day/night
 				param = new GPParameterClass();
-				param.DataType = new GPStringTypeClass() as IGPDataType;
+				param.DataType = new GPStringTypeClass();
 				IGPString dayNightValue = new GPStringClass();
 				IGPCodedValueDomain domain1 = new GPCodedValueDomainClass();
 				domain1.AddStringCode("Day","Day");
@@ -704,7 +702,7 @@ namespace ERG2012
 
 				// Large or small
 				param = new GPParameterClass();
-				param.DataType = new GPStringTypeClass() as IGPDataType;
+				param.DataType = new GPStringTypeClass();
 				IGPString spillSizeValue = new GPStringClass();
 				IGPCodedValueDomain domain2 = new GPCodedValueDomainClass();
 				domain2.AddStringCode("Large","Large");
