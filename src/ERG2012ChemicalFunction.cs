@@ -549,7 +549,7 @@ namespace ERG2012
             {
                 // Resolved from the install folder found in the registry, so the metadata file is
                 // expected next to the DLL.
-                return m_installPath + "ERGModel.xml";
+                return m_installPath + m_metadatafile;
             }
         }
 

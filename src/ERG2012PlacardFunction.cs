@@ -582,7 +582,7 @@ namespace ERG2012
 		{
 			// m_installPath ends in the folder separator when found. If the registry lookup
 			// failed, it is empty and the metadata path becomes relative.
-			get { return m_installPath+ "ERGModel.xml";}
+			get { return m_installPath + m_metadatafile; }
 		}
 
 		public string Name
