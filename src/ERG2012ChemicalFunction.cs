@@ -12,7 +12,7 @@ using Microsoft.Win32;
 namespace ERG2012
 {
     /// <summary>
-    /// Summary description for ERG2012ChemicalFunction.
+    /// Geoprocessing function that builds ERG isolation and protection zones for a chosen material.
     /// </summary>
     [Guid("B65CD295-7977-4D97-9D66-830FED922482")]
     [ClassInterface(ClassInterfaceType.AutoDispatch)]
